@@ -250,7 +250,7 @@ namespace Valvizo
             trackBarStartPulse = Slider(pageSettings, "Start pulse, ms", 10, 185, 10, 80, out GlabelStartPulse);
             trackBarMilSecPPH = Slider(pageSettings, "Additional petrol, ms", 10, 220, 0, 40, out GlabelMilSecPPH);
             trackBarHtoS = Slider(pageSettings, "Hold to switch", 10, 255, 0, 60, out GlabelHtoS);
-            trackBarTempSwitch = Slider(pageSettings, "Switch temperature", 10, 290, 10, 70, out GlabelTempSwitch);
+            trackBarTempSwitch = Slider(pageSettings, "Switch temperature", 10, 290, 0, 70, out GlabelTempSwitch);
             trackBarIgnGAS = Slider(pageSettings, "Gas ignition temperature", 10, 325, 0, 60, out GlabelIgnGAS);
             trackBarDcold = Slider(pageSettings, "Delay cold engine", 620, 10, 1, 10, out GlabelDcold);
             trackBarDwarm = Slider(pageSettings, "Delay warm engine", 620, 45, 1, 10, out GlabelDwarm);
@@ -288,6 +288,9 @@ namespace Valvizo
             radioButtonVPS6 = Radio(p, "VPS6", 36);
             radioButtonVPS2 = Radio(p, "VPS2", 36);
             radioButtonVPS7 = Radio(p, "VPS7", 36);
+            // Controllers before software version 3 have the 47K and VPS3 sensors only; later ones say which they support.
+            foreach (RadioButton r in new[] { radioButton15K, radioButton10K, radioButtonVPS1, radioButtonVPS4, radioButtonVPS5, radioButtonVPS6, radioButtonVPS2, radioButtonVPS7 })
+                r.Visible = false;
             p = Group(pageInstall, "Level sensor", 330, 10, 150, 280);
             radioButtonSL0 = Radio(p, "Type 0", 28);
             radioButtonSL1 = Radio(p, "Type 1", 28);

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.IO.Ports;
+using System.Linq;
 using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
@@ -133,33 +134,32 @@ namespace Tests
             return frames;
         }
 
-        // Runs an action that may open a MessageBox, closing any box it opens; returns the boxes' texts.
+        // Runs an action that may open a MessageBox, closing any box it opens; returns the boxes' texts
+        // (Mono's MessageBox paints its text, kept in msgbox_text).
         public List<string> ClosingBoxes(Action action)
         {
             List<string> texts = new List<string>();
-            Timer closer = new Timer { Interval = 100 };
-            closer.Tick += delegate
+            using (Timer closer = new Timer { Interval = 100 })
             {
-                foreach (Form f in new List<Form>(Application.OpenForms.Count > 0 ? AllForms() : new Form[0]))
-                    if (f != Form) { texts.Add(TextOf(f)); f.Close(); }
-            };
-            closer.Start();
-            action();
-            closer.Stop();
-            closer.Dispose();
+                closer.Tick += delegate
+                {
+                    foreach (Form f in Application.OpenForms.Cast<Form>().Where(f => f != Form).ToList())
+                    {
+                        FieldInfo text = f.GetType().GetField("msgbox_text", BindingFlags.Instance | BindingFlags.NonPublic);
+                        texts.Add(text == null ? f.Text : (string)text.GetValue(f));
+                        f.Close();
+                    }
+                };
+                closer.Start();
+                action();
+            }
             return texts;
         }
 
-        private static IEnumerable<Form> AllForms()
+        // Brings a tab page forward: Mono treats controls on a hidden page as invisible and unclickable.
+        public void ShowPage(string page)
         {
-            foreach (Form f in Application.OpenForms) yield return f;
-        }
-
-        private static string TextOf(Control c)
-        {
-            string text = c.Text;
-            foreach (Control child in c.Controls) text += " " + TextOf(child);
-            return text;
+            Get<TabControl>("tabControl1").SelectedTab = Get<TabPage>(page);
         }
     }
 }
