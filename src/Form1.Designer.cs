@@ -175,6 +175,7 @@ namespace Valvizo
             labelMovingcoef = Place(pageMain, new Label(), 10, 35, 40, 18, "");
             labelMovingcoef.BackColor = Color.DodgerBlue;
             labelMovingcoef.Visible = false;
+            labelMovingcoef.BringToFront();
             LabelKoef0 = Place(pageMain, new Label(), 0, 0, 36, 16, "");
             LabelKoef5 = Place(pageMain, new Label(), 0, 0, 36, 16, "");
             LabelKoef10 = Place(pageMain, new Label(), 0, 0, 36, 16, "");
