@@ -97,19 +97,17 @@ namespace Valvizo
         // A setting row: caption, slider and the label that shows its value.
         private static gTrackBar.gTrackBar Slider(Control parent, string caption, int x, int y, int min, int max, out gLabel.gLabel label)
         {
-            Caption(parent, caption, x, y + 4, 170);
-            gTrackBar.gTrackBar t = Place(parent, new gTrackBar.gTrackBar(), x + 175, y, 200, 28, null);
-            t.MinValue = min;
-            t.MaxValue = max;
+            gTrackBar.gTrackBar t = Slider(parent, caption, x, y, min, max);
             label = Place(parent, new gLabel.gLabel(), x + 385, y + 4, 90, 22, "-");
             return t;
         }
 
         private static gTrackBar.gTrackBar Slider(Control parent, string caption, int x, int y, int min, int max)
         {
-            gLabel.gLabel label;
-            gTrackBar.gTrackBar t = Slider(parent, caption, x, y, min, max, out label);
-            label.Visible = false;
+            Caption(parent, caption, x, y + 4, 170);
+            gTrackBar.gTrackBar t = Place(parent, new gTrackBar.gTrackBar(), x + 175, y, 200, 28, null);
+            t.MinValue = min;
+            t.MaxValue = max;
             return t;
         }
 
