@@ -399,13 +399,12 @@ namespace Device
                     {
                         // {n+1, 0x01, slot codes...}: per code a length byte, then the value big-endian.
                         if (p.Length < 3) return;
-                        List<int> slots = new List<int>(Get("obd_slots"));
                         for (int i = 3; i < p.Length; i++)
                         {
                             int slot = (p[i] >> 4) - 1;
-                            bool known = slot >= 0 && slot < 10;
                             bool supported = false;
-                            foreach (int s in slots) if (known && (s >> 4) - 1 == slot) supported = true;
+                            if (slot >= 0 && slot < 10)
+                                foreach (int s in Get("obd_slots")) if ((s >> 4) - 1 == slot) supported = true;
                             int len = supported ? Get("obd_lengths")[slot] : 0;
                             d.Add((byte)len);
                             for (int k = len - 1; k >= 0; k--) d.Add((byte)(Get("obd_values")[slot] >> (8 * k)));
@@ -469,10 +468,8 @@ namespace Device
                     }
                     else if (w[0] == "error")
                         err = AddError(w);
-                    else if (Items.ContainsKey(w[0]))
-                        err = SetLine(line);
                     else
-                        err = "unknown: " + line;
+                        err = SetLine(line);
                 }
                 if (err != null) Console.WriteLine(err);
             }
