@@ -93,8 +93,8 @@ namespace Tests
                 link.Get<CButton>("ButtonOBD_READ_ERS").PerformClick();
                 Assert.Equal(new[] { new byte[] { 0x60, 7 } }, link.Sent());
 
-                link.Send(0xE0, 0x87, 9, 4, 0x01, 0x23, 0, 0, 0xFF, 0xFF, 0x31, 0x45);
-                Assert.Equal(new object[] { "P0123", "P3145" }, codes.Items.Cast<object>());
+                link.Send(0xE0, 0x87, 9, 4, 0x01, 0x23, 0, 0, 0xFF, 0xFF, 0x1A, 0x2F);
+                Assert.Equal(new object[] { "P0123", "P1A2F" }, codes.Items.Cast<object>());
                 Assert.True(clear.Visible);
                 clear.PerformClick();
                 Assert.Equal(new[] { new byte[] { 0x60, 8 } }, link.Sent());
