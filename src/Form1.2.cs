@@ -100,7 +100,8 @@ namespace Valvizo
                 SetLabelKoefLocation();
 
                 // Each redraw starts from a fresh background resource, so the old curve is not
-                // kept.
+                // kept, and the old picture is disposed.
+                pictureBoxGraph.Image.Dispose();
                 pictureBoxGraph.Image = Valvizo.Properties.Resources.Graph_2;
                 Graphics g2 = Graphics.FromImage(pictureBoxGraph.Image);
                 // Draw  Linear course connecting points 
@@ -141,8 +142,11 @@ namespace Valvizo
                 //The parameter is not set to OBD capability
                 if ((Mask_OBD_config & ((ushort)0x0001 << (byte)index)) == 0)
                 {
-                    // Only the active masks are cleared here. Mask_OBD_config itself is left
-                    // unchanged, unlike in the click handler.
+                    // The button and value show OFF, as in the click handler, and the active
+                    // masks are cleared. Mask_OBD_config itself is left unchanged.
+                    buttonArrOBD[index].ColorFillBlend = new cBlendItems(RedColor, new float[] { 0, 0.5F, 1 });
+                    buttonArrOBD[index].Text = Languages[SelLang, 167];
+                    labelArrOBDVal[index].Text = "N/A";
                     OBD_AV_SET_Mask &= (ushort)~((ushort)0x0001 << (byte)index);
                     OBD_AV_SET_Mask_Old &= (ushort)~((ushort)0x0001 << (byte)index);
 
