@@ -11,9 +11,8 @@ namespace Valvizo
     {
         private void numericUpDownArr_ValueChanged(object sender, EventArgs e)
         {
-            // The Tag holds the position of the control in numericUpDownArr. For a boxed int,
-            // GetHashCode returns the value itself, so this is that position.
-            byte index = (byte)((NumericUpDown)sender).Tag.GetHashCode();
+            // The Tag holds the position of the control in numericUpDownArr.
+            byte index = (byte)(int)((NumericUpDown)sender).Tag;
             double tmp;
 
             //Koef arrotondato
@@ -117,7 +116,7 @@ namespace Valvizo
 
         private void numericUpDownArr_GotFocus(object sender, EventArgs e)
         {
-            byte index = (byte)((NumericUpDown)sender).Tag.GetHashCode();
+            byte index = (byte)(int)((NumericUpDown)sender).Tag;
             // Focus swaps the colours so the field being edited stands out. LostFocus restores
             // them.
             numericUpDownArr[index].BackColor = Color.Yellow;
@@ -126,7 +125,7 @@ namespace Valvizo
 
         private void numericUpDownArr_LostFocus(object sender, EventArgs e)
         {
-            byte index = (byte)((NumericUpDown)sender).Tag.GetHashCode();
+            byte index = (byte)(int)((NumericUpDown)sender).Tag;
             numericUpDownArr[index].BackColor = Color.Black;
             numericUpDownArr[index].ForeColor = Color.Yellow;
         }
@@ -197,7 +196,7 @@ namespace Valvizo
 
         public void buttonArrOBD_ClickButtonArea(Object sender, EventArgs e)
         {
-            byte index = (byte)((CButtonLib.CButton)sender).Tag.GetHashCode();
+            byte index = (byte)(int)((CButtonLib.CButton)sender).Tag;
             byte nr_of_active;
             byte i;
 
