@@ -57,7 +57,7 @@ namespace Tests
             }
         }
 
-        // Status bits: petrol, and switching over with the gas lamp blinking on br1 bit 2.
+        // Status bits: petrol, and switching over with the gas lamp blinking on BlinkCount bit 2.
         [Fact]
         public void FuelStateFollowsStatusBits()
         {
