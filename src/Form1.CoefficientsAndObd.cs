@@ -139,15 +139,15 @@ namespace Valvizo
             for (index = 0; index < 10; index++)
             {
                 //The parameter is not set to OBD capability
-                if ((Mask_OBD_config & ((ushort)0x0001 << (byte)index)) == 0)
+                if ((Mask_OBD_config & (1 << index)) == 0)
                 {
                     // The button and value show OFF, as in the click handler, and the active
                     // masks are cleared. Mask_OBD_config itself is left unchanged.
                     buttonArrOBD[index].ColorFillBlend = new cBlendItems(RedColor, new float[] { 0, 0.5F, 1 });
                     buttonArrOBD[index].Text = Languages[SelLang, 167];
                     labelArrOBDVal[index].Text = "N/A";
-                    OBD_AV_SET_Mask &= (ushort)~((ushort)0x0001 << (byte)index);
-                    OBD_AV_SET_Mask_Old &= (ushort)~((ushort)0x0001 << (byte)index);
+                    OBD_AV_SET_Mask &= (ushort)~(1 << index);
+                    OBD_AV_SET_Mask_Old &= (ushort)~(1 << index);
 
                     //PID 6
                     if (index == 0) { labelOBD_STFT.Visible = false; labelShort.Visible = false; }
@@ -160,8 +160,8 @@ namespace Valvizo
                     buttonArrOBD[index].ColorFillBlend = new cBlendItems(GreenColor, new float[] { 0, 0.5F, 1 });
                     buttonArrOBD[index].Text = Languages[SelLang, 166];
 
-                    OBD_AV_SET_Mask |= (ushort) (0x0001 << (byte)index);
-                    OBD_AV_SET_Mask_Old |= (ushort)(0x0001 << (byte)index);
+                    OBD_AV_SET_Mask |= (ushort)(1 << index);
+                    OBD_AV_SET_Mask_Old |= (ushort)(1 << index);
 
                     //PID 6
                     if (index == 0) { labelOBD_STFT.Visible = true; labelShort.Visible = true; }
@@ -176,7 +176,7 @@ namespace Valvizo
             // bit already set in OBD_AV_SET_Mask is still sent.
             for (i = 0; i < 15; i++)
             {
-                if ((OBD_AV_SET_Mask & ((ushort)0x0001 << i)) != 0)
+                if ((OBD_AV_SET_Mask & (1 << i)) != 0)
                 {
                     nr_of_active++;
                     // Each active parameter takes one slot from byte 5 onward, holding (i+1)*16.
@@ -205,17 +205,17 @@ namespace Valvizo
             // four stay in step.
             OBD_AV_SET_Mask ^= (ushort)( 0x0001 << index );
 
-            if ((OBD_AV_SET_Mask & ((ushort)0x0001 << index)) == 0)
+            if ((OBD_AV_SET_Mask & (1 << index)) == 0)
             {
                 buttonArrOBD[index].ColorFillBlend = new cBlendItems(RedColor, new float[] { 0, 0.5F, 1 });
                 buttonArrOBD[index].Text = Languages[SelLang, 167];
                 labelArrOBDVal[index].Text = "N/A";
 
-                OBD_AV_SET_Mask &= (ushort)~((ushort)0x0001 << index);
-                OBD_AV_SET_Mask_Old &= (ushort)~((ushort)0x0001 << index);
+                OBD_AV_SET_Mask &= (ushort)~(1 << index);
+                OBD_AV_SET_Mask_Old &= (ushort)~(1 << index);
 
-                Mask_OBD_config &= (ushort)~((ushort)0x0001 << index);
-                Mask_OBD_config_W &= (ushort)~((ushort)0x0001 << index);
+                Mask_OBD_config &= (ushort)~(1 << index);
+                Mask_OBD_config_W &= (ushort)~(1 << index);
 
                 if (index == 0) { labelOBD_STFT.Visible = false; labelShort.Visible = false; }
                 if (index == 1) { labelOBD_LTFT.Visible = false; labelLong.Visible = false; } 
@@ -240,7 +240,7 @@ namespace Valvizo
             nr_of_active = 0;
             for (i = 0; i < 15; i++)
             {
-                if ((OBD_AV_SET_Mask & ((ushort)0x0001 << i)) != 0)
+                if ((OBD_AV_SET_Mask & (1 << i)) != 0)
                 {
                     nr_of_active++;
                     Cmd64[nr_of_active + 4] = (byte)((i + 1) * 16);
