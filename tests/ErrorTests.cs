@@ -3,10 +3,10 @@ using Xunit;
 
 namespace Tests
 {
-    // J13, J14: system errors list and notice, counters.
+    // System errors list and notice, counters.
     public class ErrorTests
     {
-        // J13: 153 lists each record's first byte; 152 asks for the list again and tells the user.
+        // 153 lists each record's first byte; 152 asks for the list again and tells the user.
         [Fact]
         public void SystemErrorsAreListedAndNewOnesAnnounced()
         {
@@ -23,7 +23,7 @@ namespace Tests
             }
         }
 
-        // J13: no errors clears the list and resets the details; a zero notice does nothing.
+        // No errors clears the list and resets the details; a zero notice does nothing.
         [Fact]
         public void NoSystemErrorsResetsTheDetailsAndZeroNoticeIsSilent()
         {
@@ -43,7 +43,7 @@ namespace Tests
             }
         }
 
-        // J14: counters shown as hours and minutes and cycles; Cmd2A filled, not sent.
+        // Counters shown as hours and minutes and cycles; Cmd2A filled, not sent.
         [Fact]
         public void CountersShowWorkTimesAndInjections()
         {

@@ -3,7 +3,7 @@ using Xunit;
 
 namespace Tests
 {
-    // J2 (147) and J16 (0xC0): controller identity and boot announcement.
+    // Controller identity (147) and boot announcement (0xC0).
     public class IdentityTests
     {
         private static void AssertVersions(Link link, string hw, string sw, int cylinders)
@@ -13,7 +13,7 @@ namespace Tests
             Assert.Equal("Cylinders: " + cylinders, link.Get<ToolTip>("toolTip2").GetToolTip(link.Get<Control>("doaLabelHV")));
         }
 
-        // J2: versions and cylinder count onto the window.
+        // Versions and cylinder count onto the window.
         [Fact]
         public void VersionsShowOnLabelsAndTooltip()
         {
@@ -24,7 +24,7 @@ namespace Tests
             }
         }
 
-        // J16: announcement shows versions, sends Cmd69, Cmd07, Cmd1E, then pauses dispatch for three receptions.
+        // Announcement shows versions, sends Cmd69, Cmd07, Cmd1E, then pauses dispatch for three receptions.
         [Fact]
         public void BootAnnouncementAsksVersionsWhileDispatchPauses()
         {

@@ -3,7 +3,7 @@ using Xunit;
 
 namespace Tests
 {
-    // J1: frame parser and link watchdog.
+    // Frame parser and link watchdog.
     public class LinkTests
     {
         [Fact]

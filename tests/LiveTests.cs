@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Tests
 {
-    // J4: the live-data dashboard (132).
+    // The live-data dashboard (132).
     public class LiveTests
     {
         // 132 on gas: 2500 petrol, 3000 RPM, 3000 gas, level 255, battery 138, channels 52 and N/A, trims -5 and 3.
@@ -21,7 +21,7 @@ namespace Tests
             return link.Get<CButton>(button).ColorFillBlend.iColor[1];
         }
 
-        // Live packet on gas: readings, gas state, level text (mend), channels, trims, watchdog cleared, marker (mend).
+        // Live packet on gas: readings, gas state, level text, channels, trims, watchdog cleared, marker.
         [Fact]
         public void LivePacketFillsDashboard()
         {

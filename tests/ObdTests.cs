@@ -6,10 +6,10 @@ using Xunit;
 
 namespace Tests
 {
-    // J9..J12: OBD connect and readings, trouble codes, tests, corrections overlay and adaptation.
+    // OBD connect and readings, trouble codes, tests, corrections overlay and adaptation.
     public class ObdTests
     {
-        // J9: connect from the button, supported readings, Cmd64, values, ON/OFF toggle.
+        // Connect from the button, supported readings, Cmd64, values, ON/OFF toggle.
         [Fact]
         public void ConnectFindsReadingsShowsValuesAndTogglesThem()
         {
@@ -53,7 +53,7 @@ namespace Tests
             }
         }
 
-        // J9: protocol and connect replies by status: rescan, not connected, connect only while disconnected.
+        // Protocol and connect replies by status: rescan, not connected, connect only while disconnected.
         [Fact]
         public void ProtocolAndConnectRepliesFollowTheirStatus()
         {
@@ -79,7 +79,7 @@ namespace Tests
             }
         }
 
-        // J10: read codes from the button, list them without empty codes, clear them, no codes.
+        // Read codes from the button, list them without empty codes, clear them, no codes.
         [Fact]
         public void TroubleCodesAreReadListedAndCleared()
         {
@@ -107,7 +107,7 @@ namespace Tests
             }
         }
 
-        // J10: negative replies: rescan, car disconnected, codes not cleared.
+        // Negative replies: rescan, car disconnected, codes not cleared.
         [Fact]
         public void NegativeRepliesRescanOrShowTheFailure()
         {
@@ -126,7 +126,7 @@ namespace Tests
             }
         }
 
-        // J11: the stepped bus test passes from the button; the controller's self-test passes.
+        // The stepped bus test passes from the button; the controller's self-test passes.
         [Fact]
         public void SteppedTestPassesAndSelfTestReportsOk()
         {
@@ -149,7 +149,7 @@ namespace Tests
             }
         }
 
-        // J11: each failing step ends the test with its text and Cmd69; self-test fault bits.
+        // Each failing step ends the test with its text and Cmd69; self-test fault bits.
         [Fact]
         public void FailingStepsEndTheTestAndFaultBitsAreListed()
         {
@@ -189,7 +189,7 @@ namespace Tests
             return p;
         }
 
-        // J12: 148 times and overlay points (clamped, missing point beside the other), 151 flags.
+        // 148 times and overlay points (clamped, missing point beside the other), 151 flags.
         [Fact]
         public void CorrectionsOverlayTimesAndAdaptationFlags()
         {

@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Tests
 {
-    // J5..J8: coefficient table, map read and write chains, corrections.
+    // Coefficient table, map read and write chains, corrections.
     public class TableTests
     {
         static void Coefs(Link link, byte mode, byte value)
@@ -29,7 +29,7 @@ namespace Tests
             return link.Get<byte[,]>("akoefArr")[mode, index];
         }
 
-        // J5: 137 fills the 32 coefficients, scroll bar, mode and labels; the 141 chain reads the map into the grid.
+        // 137 fills the 32 coefficients, scroll bar, mode and labels; the 141 chain reads the map into the grid.
         [Fact]
         public void CoefficientsThenMapAreRead()
         {
@@ -60,7 +60,7 @@ namespace Tests
             }
         }
 
-        // J5 edges: a mode above 2 is read as 1, coefficients above 191 are capped, a column outside the map asks for nothing.
+        // Edges: a mode above 2 is read as 1, coefficients above 191 are capped, a column outside the map asks for nothing.
         [Fact]
         public void CoefficientReadEdges()
         {
@@ -76,7 +76,7 @@ namespace Tests
             }
         }
 
-        // J6: an edited coefficient is sent (Cmd14), chained to the other modes, redrawn; focus swaps its colours.
+        // An edited coefficient is sent (Cmd14), chained to the other modes, redrawn; focus swaps its colours.
         [Fact]
         public void EditedCoefficientIsSentAndRedrawn()
         {
@@ -107,7 +107,7 @@ namespace Tests
             }
         }
 
-        // J6 rules: nothing sent or chained before a 137; the mode chain clamps to 0..191 in each driving mode.
+        // Rules: nothing sent or chained before a 137; the mode chain clamps to 0..191 in each driving mode.
         [Fact]
         public void ModeChainClampsInEachMode()
         {
@@ -134,7 +134,7 @@ namespace Tests
             }
         }
 
-        // J7: a grid edit writes columns 0..its column (142 chain); the write button writes all 12 (143 chain).
+        // A grid edit writes columns 0..its column (142 chain); the write button writes all 12 (143 chain).
         [Fact]
         public void MapWriteChains()
         {
@@ -172,7 +172,7 @@ namespace Tests
             }
         }
 
-        // J8: pressure (144) and temperature (145) corrections, thresholds (146, time label mend) completing the link.
+        // Pressure (144) and temperature (145) corrections, thresholds (146, time label) completing the link.
         [Fact]
         public void CorrectionsAreShown()
         {
@@ -203,7 +203,7 @@ namespace Tests
             }
         }
 
-        // J8 edges: working pressure out of range or step above 4; threshold zero, and the clamping branches.
+        // Edges: working pressure out of range or step above 4; threshold zero, and the clamping branches.
         [Fact]
         public void CorrectionEdges()
         {
