@@ -71,7 +71,7 @@ namespace Tests
             raw.AddRange(payload);
             byte sum = 0;
             foreach (byte b in raw) sum += b;
-            raw.Add((byte)((byte)~sum + 4));
+            raw.Add((byte)(~sum + 4));
             List<byte> frame = new List<byte> { 0x55 };
             foreach (byte b in raw)
             {
@@ -124,7 +124,7 @@ namespace Tests
                 }
                 byte sum = 0;
                 for (int n = 0; n < body.Count - 1; n++) sum += body[n];
-                Assert.Equal((byte)((byte)~sum + 4), body[body.Count - 1]);
+                Assert.Equal((byte)(~sum + 4), body[body.Count - 1]);
                 Assert.Equal(body[1] + 3, body.Count);
                 body.RemoveAt(body.Count - 1);
                 body.RemoveAt(1);

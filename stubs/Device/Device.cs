@@ -186,7 +186,7 @@ namespace Device
             Put(f, (byte)cmd, ref sum);
             Put(f, (byte)payload.Count, ref sum);
             foreach (byte b in payload) Put(f, b, ref sum);
-            byte crc = (byte)((byte)~sum + 4);
+            byte crc = (byte)(~sum + 4);
             Put(f, crc, ref sum);
             lock (Gate)
             {
@@ -238,7 +238,7 @@ namespace Device
                     break;
                 case 4:
                     rxState = 0;
-                    if ((byte)((byte)~rxSum + 4) == c)
+                    if ((byte)(~rxSum + 4) == c)
                     {
                         byte[] p = new byte[rxLen];
                         Array.Copy(rxBuf, p, rxLen);
